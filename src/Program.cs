@@ -78,7 +78,7 @@ namespace PDFdll
 
                     using (StreamWriter writer = File.AppendText(fileLog))
                     {
-                        writer.WriteLine("-> Conversion failed. {0}" + ex.Message + "    |   " + vUrl + Environment.NewLine);
+                        writer.WriteLine("-> Conversion failed. " + ex.Message + "    |   " + vUrl + Environment.NewLine);
                     }
                 }
             }
