@@ -66,9 +66,11 @@ namespace PDFdll
 
                     // Convert the HTML page given by an URL to a PDF file
 
-                    vUrl = args[0];
-                    // Every run writes to this same fixed name.
+                    // Every run writes to this same fixed name; an earlier run's file is deleted first, so a
+                    // failed conversion, with no argument too, leaves no stale PDF.
                     pdfFilePath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)+"\\Doctos_Digitales\\DocFmtoAmigTemp.pdf";
+                    File.Delete(pdfFilePath);
+                    vUrl = args[0];
 
                     htmlToPdfConverter.ConvertUrlToFile(vUrl, pdfFilePath);
                 }

@@ -26,6 +26,7 @@ url="http://127.0.0.1:$port/missing.html"
 out=$(run "$url")
 message=$(grep -o "Conversion failed. .*404.*" <<< "$out")
 check "a missing page is printed and logged" grep -qxF -- "-> $message    |   $url" "$tmp/work/PDFdll.log"
+check "a failed run leaves no earlier PDF" test ! -e "$tmp/home/Doctos_Digitales/DocFmtoAmigTemp.pdf"
 
 echo "$passed passed, $failed failed"
 [ "$failed" -eq 0 ]
